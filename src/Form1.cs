@@ -6,7 +6,7 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Windows.Forms;
-using ICSharpCode.SharpZipLib.Checksums;
+using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 using SynchroSaver.Properties;
 
@@ -742,7 +742,7 @@ namespace SynchroSaver
                             while (true)
                             {
                                 size = zipStream.Read(buffer, 0, buffer.Length);
-                                crc.Update(buffer, 0, size);
+                                crc.Update(new ArraySegment<byte>(buffer, 0, size));
                                 if (size <= 0)
                                 {
                                     break;
