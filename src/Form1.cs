@@ -456,11 +456,11 @@ namespace SynchroSaver
                 // three folders gets a width of 33, so unpacking covers 33–44, syncing 44–55 and
                 // packing 55–66.
                 progr /= 3f;
-                if (File.Exists(sets.BackupDir + "\\" + Path.GetFileName(currentFolder) + ".zip"))
+                if (File.Exists(sets.BackupDir + Path.DirectorySeparatorChar + Path.GetFileName(currentFolder) + ".zip"))
                 {
                     currentStatus = string.Format("Current status: decompressing {0}", dir);
                     backgroundWorker1.ReportProgress((int)progrStart);
-                    string target = sets.BackupDir + "\\" + Path.GetFileName(currentFolder);
+                    string target = sets.BackupDir + Path.DirectorySeparatorChar + Path.GetFileName(currentFolder);
                     Directory.CreateDirectory(target);
                     try
                     {
@@ -536,7 +536,7 @@ namespace SynchroSaver
             {
                 currentStatus = string.Format("Current status: compressing {0}", dir);
                 backgroundWorker1.ReportProgress((int)(progrStart + progr));
-                string target = sets.BackupDir + "\\" + Path.GetFileName(currentFolder);
+                string target = sets.BackupDir + Path.DirectorySeparatorChar + Path.GetFileName(currentFolder);
                 try
                 {
                     ZipConstants.DefaultCodePage = CultureInfo.CurrentCulture.TextInfo.OEMCodePage;
@@ -560,7 +560,7 @@ namespace SynchroSaver
         {
             // For example, C:\Docs\a\b.txt with currentFolder C:\Docs and BackupDir D:\Bak maps to
             // D:\Bak\Docs\a\b.txt.
-            string target = fn.Replace(currentFolder, sets.BackupDir + "\\" + Path.GetFileName(currentFolder));
+            string target = fn.Replace(currentFolder, sets.BackupDir + Path.DirectorySeparatorChar + Path.GetFileName(currentFolder));
             if (!Directory.Exists(Path.GetDirectoryName(target)))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(target));
@@ -570,7 +570,7 @@ namespace SynchroSaver
 
         private bool NeedToCopy(string fn, string dir)
         {
-            string target = fn.Replace(currentFolder, sets.BackupDir + "\\" + Path.GetFileName(currentFolder));
+            string target = fn.Replace(currentFolder, sets.BackupDir + Path.DirectorySeparatorChar + Path.GetFileName(currentFolder));
             if (File.Exists(target))
             {
                 FileInfo source = new FileInfo(fn);
@@ -754,12 +754,15 @@ namespace SynchroSaver
                             // password fails here rather than when the stream is opened.
                             if (crc.Value != entry.Crc)
                             {
-                                MessageBox.Show(string.Format("File {0} failed CRC check. Possibly wrong password.", dir + "\\" + entry.Name), "Error");
+                                MessageBox.Show(string.Format("File {0} failed CRC check. Possibly wrong password.", dir + Path.DirectorySeparatorChar + entry.Name), "Error");
                                 zipStream.Close();
                                 backgroundWorker1.CancelAsync();
                                 return false;
                             }
                         }
+                        // The unpacked file keeps the time it was packed, so NeedToCopy replaces
+                        // it only with a file changed since.
+                        File.SetLastWriteTime(entryPath, entry.DateTime);
                     }
                 }
                 zipStream.Close();
@@ -771,8 +774,8 @@ namespace SynchroSaver
         {
             // The trailing separator stops a sibling such as "C:\B\xy" from passing the prefix
             // test meant for "C:\B\x".
-            string root = Path.GetFullPath(dir + "\\");
-            string path = Path.GetFullPath(dir + "\\" + entryName);
+            string root = Path.GetFullPath(dir + Path.DirectorySeparatorChar);
+            string path = Path.GetFullPath(dir + Path.DirectorySeparatorChar + entryName);
             return path.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? path : null;
         }
 
@@ -786,7 +789,7 @@ namespace SynchroSaver
                 {
                     zipStream.Password = password;
                 }
-                AddDirectoryContentToZip(dir, dir + "\\", zipStream);
+                AddDirectoryContentToZip(dir, dir + Path.DirectorySeparatorChar, zipStream);
                 zipStream.Finish();
                 zipStream.Close();
             }
@@ -802,7 +805,7 @@ namespace SynchroSaver
             {
                 using (FileStream input = File.OpenRead(fileInfo.FullName))
                 {
-                    // rootDir ends with "\", so names are relative without a leading separator.
+                    // rootDir ends with a separator, so names are relative without a leading separator.
                     // For example, D:\Bak\Docs\a\b.txt becomes a/b.txt.
                     entry = new ZipEntry(ZipEntry.CleanName(fileInfo.FullName.Replace(rootDir, "")));
                     if (!string.IsNullOrEmpty(password))
