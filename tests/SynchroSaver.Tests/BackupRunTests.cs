@@ -14,13 +14,19 @@ namespace SynchroSaver.Tests
         private readonly string root = Path.Combine(Path.GetTempPath(), "synchrosaver-" + Guid.NewGuid());
         private readonly string docs;
         private readonly string backup;
+        private readonly string other;
+        private readonly string zip;
 
         public BackupRunTests()
         {
             docs = Path.Combine(root, "Docs");
             backup = Path.Combine(root, "bak");
+            // A second folder, which a run that stops in Docs never reaches.
+            other = Path.Combine(root, "Other");
+            zip = Path.Combine(backup, "Docs.zip");
             Write(Path.Combine(docs, "a.txt"), "a1");
             Write(Path.Combine(docs, "sub", "b.txt"), "b1");
+            Write(Path.Combine(other, "c.txt"), "c1");
             Directory.CreateDirectory(backup);
         }
 
@@ -63,13 +69,13 @@ namespace SynchroSaver.Tests
         private static Dictionary<string, string> ReadZip(string path, string password)
         {
             Dictionary<string, string> entries = new Dictionary<string, string>();
-            using (ZipFile zip = new ZipFile(path))
+            using (ZipFile file = new ZipFile(path))
             {
-                zip.Password = password;
-                foreach (ZipEntry entry in zip)
+                file.Password = password;
+                foreach (ZipEntry entry in file)
                 {
                     Assert.Equal(password != null, entry.IsCrypted);
-                    entries.Add(entry.Name, new StreamReader(zip.GetInputStream(entry)).ReadToEnd());
+                    entries.Add(entry.Name, new StreamReader(file.GetInputStream(entry)).ReadToEnd());
                 }
             }
             return entries;
@@ -79,6 +85,19 @@ namespace SynchroSaver.Tests
         {
             Ui.Get<TextBox>(dialog, "textBox1").Text = password;
             Ui.Press(dialog, button);
+        }
+
+        private byte[] PackEncrypted()
+        {
+            Run(backup, "pw", docs + "*");
+            return File.ReadAllBytes(zip);
+        }
+
+        private void AssertStoppedWithArchiveKept(byte[] packed)
+        {
+            Assert.Equal(packed, File.ReadAllBytes(zip));
+            Assert.False(Directory.Exists(Path.Combine(backup, "Docs")));
+            Assert.False(Directory.Exists(Path.Combine(backup, "Other")));
         }
 
         [Fact]
@@ -131,7 +150,6 @@ namespace SynchroSaver.Tests
         [Fact]
         public void CompressedRun_PacksRelativeEntriesAndSyncsTheArchiveOnTheNextRun()
         {
-            string zip = Path.Combine(backup, "Docs.zip");
             Run(backup, "", docs + "*");
             Assert.Equal(new[] { "a.txt", "sub/", "sub/b.txt" }, ReadZip(zip, null).Keys.OrderBy(n => n));
             Assert.False(Directory.Exists(Path.Combine(backup, "Docs")));
@@ -147,7 +165,6 @@ namespace SynchroSaver.Tests
         [Fact]
         public void Password_EncryptsTheArchiveAndIsAskedOncePerRunWhenTheBoxIsEmpty()
         {
-            string zip = Path.Combine(backup, "Docs.zip");
             Run(backup, "pw", docs + "*");
             Assert.Equal("a1", ReadZip(zip, "pw")["a.txt"]);
 
@@ -163,11 +180,7 @@ namespace SynchroSaver.Tests
         [Fact]
         public void PasswordPrompt_CancelOrEmptyStopsTheRunAndKeepsTheArchive()
         {
-            string zip = Path.Combine(backup, "Docs.zip");
-            string other = Path.Combine(root, "Other");
-            Write(Path.Combine(other, "c.txt"), "c1");
-            Run(backup, "pw", docs + "*");
-            byte[] packed = File.ReadAllBytes(zip);
+            byte[] packed = PackEncrypted();
 
             foreach (string button in new[] { "Cancel", "OK" })
             {
@@ -175,29 +188,21 @@ namespace SynchroSaver.Tests
                 {
                     Run(backup, "", docs + "*", other);
                 }
-                Assert.Equal(packed, File.ReadAllBytes(zip));
-                Assert.False(Directory.Exists(Path.Combine(backup, "Docs")));
-                Assert.False(Directory.Exists(Path.Combine(backup, "Other")));
+                AssertStoppedWithArchiveKept(packed);
             }
         }
 
         [Fact]
         public void WrongPassword_ShowsTheErrorStopsTheRunAndKeepsTheArchive()
         {
-            string zip = Path.Combine(backup, "Docs.zip");
-            string other = Path.Combine(root, "Other");
-            Write(Path.Combine(other, "c.txt"), "c1");
-            Run(backup, "pw", docs + "*");
-            byte[] packed = File.ReadAllBytes(zip);
+            byte[] packed = PackEncrypted();
 
             using (Dialogs dialogs = new Dialogs(dialog => Ui.Press(dialog, "OK")))
             {
                 Run(backup, "bad", docs + "*", other);
                 Assert.Equal(new[] { "Error" }, dialogs.Seen);
             }
-            Assert.Equal(packed, File.ReadAllBytes(zip));
-            Assert.False(Directory.Exists(Path.Combine(backup, "Docs")));
-            Assert.False(Directory.Exists(Path.Combine(backup, "Other")));
+            AssertStoppedWithArchiveKept(packed);
         }
 
         [Fact]
@@ -206,8 +211,6 @@ namespace SynchroSaver.Tests
             // Copying a named pipe waits for a writer, so the run stays busy until the test writes.
             string pipe = Path.Combine(docs, "pipe");
             Process.Start("mkfifo", pipe).WaitForExit();
-            string other = Path.Combine(root, "Other");
-            Write(Path.Combine(other, "c.txt"), "c1");
             using (Form1 form = Open(backup, "", docs, other))
             {
                 Button run = Ui.Get<Button>(form, "button4");
