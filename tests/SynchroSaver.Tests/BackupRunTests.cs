@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
@@ -221,7 +222,7 @@ namespace SynchroSaver.Tests
                 Assert.True(form.Visible);
 
                 run.PerformClick();
-                File.WriteAllText(pipe, "p");
+                new Thread(() => File.WriteAllText(pipe, "p")).Start();
                 Ui.PumpUntil(() => run.Text == "RUN");
             }
             Assert.False(Directory.Exists(Path.Combine(backup, "Other")));
