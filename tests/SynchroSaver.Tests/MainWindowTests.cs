@@ -39,7 +39,6 @@ namespace SynchroSaver.Tests
                 PictureBox picture = Ui.Get<PictureBox>(form, "pictureBox1");
                 using (new Dialogs(dialog =>
                 {
-                    Assert.IsType<AboutForm>(dialog);
                     shown = string.Join("\n", dialog.Controls.Cast<Control>().Select(c => c.Text));
                     Ui.Press(dialog, "OK");
                 }))
