@@ -540,6 +540,8 @@ namespace SynchroSaver
                 try
                 {
                     ZipConstants.DefaultCodePage = CultureInfo.CurrentCulture.TextInfo.OEMCodePage;
+                    // With no archive yet and no file copied, the folder does not exist yet.
+                    Directory.CreateDirectory(target);
                     CompressDirectory(target, target + ".zip");
                     // The unpacked copy is removed only after the archive has been written.
                     Directory.Delete(target, true);

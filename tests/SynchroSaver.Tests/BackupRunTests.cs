@@ -164,6 +164,22 @@ namespace SynchroSaver.Tests
         }
 
         [Fact]
+        public void CompressedRun_WithNothingChangedPacksAnEmptyArchiveAndGoesOn()
+        {
+            foreach (string file in Directory.GetFiles(docs, "*", SearchOption.AllDirectories))
+            {
+                File.SetLastWriteTime(file, DateTime.Now.AddDays(-3));
+            }
+            using (Dialogs dialogs = new Dialogs(dialog => Ui.Press(dialog, "OK")))
+            {
+                Run(backup, "", docs + "*", other);
+                Assert.Empty(dialogs.Seen);
+            }
+            Assert.Empty(ReadZip(zip, null));
+            Assert.True(File.Exists(Path.Combine(backup, "Other", "c.txt")));
+        }
+
+        [Fact]
         public void Password_EncryptsTheArchiveAndIsAskedOncePerRunWhenTheBoxIsEmpty()
         {
             Run(backup, "pw", docs + "*");
