@@ -108,7 +108,7 @@ namespace SynchroSaver
             // 
             // dateTimePicker1
             // 
-            dateTimePicker1.CustomFormat = "hh:mm dd.MM.yy";
+            dateTimePicker1.CustomFormat = "HH:mm dd.MM.yy";
             dateTimePicker1.DataBindings.Add(new Binding("Value", Settings.Default, "SinceWhen", true, DataSourceUpdateMode.OnPropertyChanged));
             dateTimePicker1.Format = DateTimePickerFormat.Custom;
             dateTimePicker1.Location = new Point(181, 143);
