@@ -434,7 +434,7 @@ namespace SynchroSaver
                 currentFolder = sets.Username[i];
                 // Integer slices: with 3 folders the starts are 0, 33 and 66, each 33 wide. Count
                 // is at least 1 because button4_Click refuses an empty list.
-                BackupDir(sets.Username[i].ToString(), i * 100 / sets.Username.Count, 100 / sets.Username.Count, bool.Parse(sets.Compressed[i]));
+                BackupDir(sets.Username[i], i * 100 / sets.Username.Count, 100 / sets.Username.Count, bool.Parse(sets.Compressed[i]));
                 if (backgroundWorker1.CancellationPending)
                 {
                     break;
